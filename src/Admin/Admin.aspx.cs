@@ -9,6 +9,7 @@ using System.Configuration;
 using System.Data;
 using DRAVEVEXOmni_SharedRegistration;
 using System.ServiceModel;
+using register.prirovo.com.DRAVEVEXRegistration;
 
 namespace PellaRio.Admin
 {

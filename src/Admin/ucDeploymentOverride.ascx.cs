@@ -46,6 +46,7 @@ namespace PellaRio.Admin
         {
             // The tree is rebuilt on every load, including callbacks, so the data source is always
             // set before the cell and button initialize handlers read it back as a DataTable.
+            ((TreeListDataColumn)this.treeSettings.Columns["ValueKeyField"]).EditCellTemplate = new ReadOnlyTemplate();
             LoadTree();
         }
 

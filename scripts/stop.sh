@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Stops what scripts/start.sh started.
+cd "$(dirname "$0")/.."
+run=$PWD/.run
+[ -f "$run/nginx/nginx.pid" ] && kill "$(cat "$run/nginx/nginx.pid")" 2>/dev/null
+for name in fastcgi license; do
+    [ -f "$run/$name.pid" ] && kill -- -"$(cat "$run/$name.pid")" 2>/dev/null
+    rm -f "$run/$name.pid"
+done
+sleep 1
+exit 0

@@ -1,0 +1,38 @@
+using Xunit;
+
+namespace PellaRio.Tests
+{
+    public class SignInTests
+    {
+        [Fact]
+        public void FreshSiteAcceptsAdminAndLandsInTheSite()
+        {
+            SiteClient client = SiteClient.SignedIn();
+
+            Assert.EndsWith("/Default.aspx", client.Url.AbsolutePath);
+            Assert.Contains("Logout", client.Html);
+        }
+
+        [Fact]
+        public void WrongPasswordShowsTheMessage()
+        {
+            SiteClient client = SiteClient.SignedIn("admin", "wrong");
+
+            Assert.Contains("Unknown Username or Password. Please try again!", client.Html);
+            Assert.EndsWith("/Login.aspx", client.Url.AbsolutePath);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("Admin/Admin.aspx")]
+        [InlineData("LogViewer/LogViewer.aspx")]
+        public void AnonymousVisitorIsSentToLogin(string page)
+        {
+            SiteClient client = new SiteClient();
+            client.Get(page);
+
+            Assert.EndsWith("/Login.aspx", client.Url.AbsolutePath);
+            Assert.Contains("txtPassword", client.Html);
+        }
+    }
+}
