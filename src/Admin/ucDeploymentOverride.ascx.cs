@@ -44,9 +44,10 @@ namespace PellaRio.Admin
         #region Methods
         protected void Page_Load(object sender, EventArgs e)
         {
+            ((TreeListDataColumn)this.treeSettings.Columns["ValueKeyField"]).EditCellTemplate = new ReadOnlyTemplate();
+
             // The tree is rebuilt on every load, including callbacks, so the data source is always
             // set before the cell and button initialize handlers read it back as a DataTable.
-            ((TreeListDataColumn)this.treeSettings.Columns["ValueKeyField"]).EditCellTemplate = new ReadOnlyTemplate();
             LoadTree();
         }
 

@@ -23,8 +23,6 @@ namespace DevExpress.Web
 
     public class ListEditItem
     {
-        public ListEditItem() { }
-
         public ListEditItem(string text, object value) { Text = text; Value = value; }
 
         public string Text { get; set; }

@@ -28,12 +28,7 @@ namespace DevExpress.Web
         }
     }
 
-    public class FileManagerFileOpenedEventArgs : EventArgs
-    {
-        public FileManagerFileOpenedEventArgs(FileManagerFile file) { File = file; }
-
-        public FileManagerFile File { get; private set; }
-    }
+    public class FileManagerFileOpenedEventArgs : EventArgs { }
 
     public class FileManagerFileUploadEventArgs : EventArgs
     {
@@ -112,7 +107,7 @@ namespace DevExpress.Web
             else if (eventArgument.StartsWith("file:"))
             {
                 SelectedFile = new FileManagerFile(VirtualPathOf(name));
-                SelectedFileOpened?.Invoke(this, new FileManagerFileOpenedEventArgs(SelectedFile));
+                SelectedFileOpened?.Invoke(this, new FileManagerFileOpenedEventArgs());
             }
             else if (eventArgument == "upload")
             {

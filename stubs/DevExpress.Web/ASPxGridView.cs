@@ -187,12 +187,10 @@ namespace DevExpress.Web
             return Convert.ToString(Value(row, KeyFieldName));
         }
 
+        /// <summary>The value of the row's field (the site asks for one field at a time).</summary>
         public object GetRowValues(int visibleIndex, string[] fieldNames)
         {
-            object row = Rows[visibleIndex];
-            if (fieldNames.Length == 1)
-                return Value(row, fieldNames[0]);
-            return Array.ConvertAll(fieldNames, f => Value(row, f));
+            return Value(Rows[visibleIndex], fieldNames[0]);
         }
 
         public Control FindEditFormTemplateControl(string id)

@@ -106,9 +106,7 @@ namespace DevExpress.Web.ASPxTreeList
 
     public class TreeListHtmlDataCellEventArgs : EventArgs
     {
-        internal TreeListHtmlDataCellEventArgs(TreeListNode node, TreeListDataColumn column, TableCell cell) { NodeKey = node.Key; Level = node.Level; Column = column; Cell = cell; }
-
-        public string NodeKey { get; private set; }
+        internal TreeListHtmlDataCellEventArgs(TreeListNode node, TreeListDataColumn column, TableCell cell) { Level = node.Level; Column = column; Cell = cell; }
 
         public int Level { get; private set; }
 
@@ -117,12 +115,7 @@ namespace DevExpress.Web.ASPxTreeList
         public TableCell Cell { get; private set; }
     }
 
-    public class TreeListCustomCallbackEventArgs : EventArgs
-    {
-        public TreeListCustomCallbackEventArgs(string argument) { Argument = argument; }
-
-        public string Argument { get; private set; }
-    }
+    public class TreeListCustomCallbackEventArgs : EventArgs { }
 
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxTreeList : ASPxWebControl, INamingContainer, IPostBackEventHandler
@@ -233,7 +226,7 @@ namespace DevExpress.Web.ASPxTreeList
             }
             else if (eventArgument.StartsWith("CustomCallback|"))
             {
-                CustomCallback?.Invoke(this, new TreeListCustomCallbackEventArgs(argument));
+                CustomCallback?.Invoke(this, new TreeListCustomCallbackEventArgs());
             }
         }
 

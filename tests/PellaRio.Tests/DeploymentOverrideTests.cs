@@ -11,14 +11,14 @@ namespace PellaRio.Tests
         const string Programs = SiteClient.Main + "ucDeploymentOverride$cbProgram";
 
         /// <summary>Publishes a program with two validation files and an .ini, and chooses it.</summary>
-        static SiteClient ChooseProgram(out string ini)
+        static SiteClient ChooseProgram(out string ini, string iniText = null)
         {
             string folder = SiteClient.DataPath("Programs", "override");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "route.itbx"),
                 "<Program ID=\"route-1\"><ValidationFiles><ValidationFile FileName=\"/data/Customers.csv\" /><ValidationFile FileName=\"/data/Items.xml\" /></ValidationFiles></Program>");
             ini = Path.Combine(folder, "route.ini");
-            File.WriteAllText(ini, "[Program]\nDownloadMode=1\n[GPSTracking]\nMapLongitude=Lon\n[Customers.csv]\nFileType=CSV\nDataSource=Server=db;User=u\n");
+            File.WriteAllText(ini, iniText ?? "[Program]\nDownloadMode=1\n[GPSTracking]\nMapLongitude=Lon\n[Customers.csv]\nFileType=CSV\nDataSource=Server=db;User=u\n");
 
             SiteClient client = SiteClient.AtAdmin();
             client.PostBack(SiteClient.Main + "cbUploadedPrograms", "");
@@ -66,10 +66,10 @@ namespace PellaRio.Tests
         }
 
         [Fact]
-        public void KeyColumnIsReadOnlyAndSectionsHaveNoEditButton()
+        public void KeyColumnIsReadOnlySectionsHaveNoEditButtonAndKeysBeforeAnyHeaderAreKept()
         {
             string ini;
-            SiteClient client = ChooseProgram(out ini);
+            SiteClient client = ChooseProgram(out ini, "Orphan=kept\n[Program]\nDownloadMode=1\n");
             Assert.DoesNotContain("Edit|Program'", client.Html);
             Assert.Contains("Edit|Program_DownloadMode'", client.Html);
 
@@ -77,6 +77,11 @@ namespace PellaRio.Tests
             Assert.Contains(">DownloadMode</span></td><td><input", client.Html);
             Assert.DoesNotContain("editorValueKeyField", client.Html);
             Assert.Contains("value=\"1\" name=\"" + Tree + "$editorValueField\"", client.Html);
+
+            client.PostBack(Tree, "Update", new Dictionary<string, string> { { Tree + "$editorValueField", "2" } });
+            string file = File.ReadAllText(ini);
+            Assert.Contains("DownloadMode=2", file);
+            Assert.Contains("Orphan=kept", file);
         }
     }
 }

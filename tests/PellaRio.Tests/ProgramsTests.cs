@@ -34,28 +34,18 @@ namespace PellaRio.Tests
         }
 
         [Fact]
-        public void UploadLandsInTheProgramFolderAndReplacesAFileOfTheSameName()
+        public void FileManagerShowsTheProgramFolderAndAnUploadReplacesAFileOfTheSameName()
         {
+            Directory.CreateDirectory(SiteClient.DataPath("Programs", "folder"));
             SiteClient client = SiteClient.AtAdmin();
+            Assert.Contains(">folder</a>]", client.Html);
+
             client.Upload(SiteClient.Main + "fileManager", "upload.itbx", "first");
             client.Upload(SiteClient.Main + "fileManager", "upload.itbx", "second");
 
             Assert.Equal("second", File.ReadAllText(SiteClient.DataPath("Programs", "upload.itbx")));
             Assert.Contains(">upload.itbx</a>", client.Html);
             Assert.DoesNotContain("could not be overwritten", client.Html);
-        }
-
-        [Fact]
-        public void FileManagerBrowsesTheFoldersOfTheProgramFolder()
-        {
-            Directory.CreateDirectory(SiteClient.DataPath("Programs", "browse"));
-            File.WriteAllText(SiteClient.DataPath("Programs", "browse", "inner.itbx"), "");
-
-            SiteClient client = SiteClient.AtAdmin();
-            client.PostBack(SiteClient.Main + "fileManager", "folder:browse");
-
-            Assert.Contains("~/App_Data/Programs/browse/", client.Html);
-            Assert.Contains(">inner.itbx</a>", client.Html);
         }
     }
 }

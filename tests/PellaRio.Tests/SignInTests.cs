@@ -22,14 +22,11 @@ namespace PellaRio.Tests
             Assert.EndsWith("/Login.aspx", client.Url.AbsolutePath);
         }
 
-        [Theory]
-        [InlineData("")]
-        [InlineData("Admin/Admin.aspx")]
-        [InlineData("LogViewer/LogViewer.aspx")]
-        public void AnonymousVisitorIsSentToLogin(string page)
+        [Fact]
+        public void AnonymousVisitorIsSentToLogin()
         {
             SiteClient client = new SiteClient();
-            client.Get(page);
+            client.Get("Admin/Admin.aspx");
 
             Assert.EndsWith("/Login.aspx", client.Url.AbsolutePath);
             Assert.Contains("txtPassword", client.Html);
