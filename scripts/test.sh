@@ -4,6 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/setup.sh
+dotnet build tests/PellaRio.Tests/PellaRio.Tests.csproj -nologo -v q
 
 rm -rf .run/site
 mkdir -p .run/site
