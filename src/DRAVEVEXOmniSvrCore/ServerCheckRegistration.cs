@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.IO;
 
@@ -38,8 +37,7 @@ namespace DRAVEVEXOmniSvrCore
 
         public String GetLicenseFolder()
         {
-            String strConfigPath = ServerConfiguration.MapURLPath(GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ConfigPath"]));
-            String strFolder = Path.Combine(strConfigPath, "License");
+            String strFolder = Path.Combine(ServerConfiguration.ConfigFolder, "License");
             Directory.CreateDirectory(strFolder);
             return strFolder;
         }
@@ -47,8 +45,9 @@ namespace DRAVEVEXOmniSvrCore
         public void LoadTerminalList()
         {
             DataTable dt = CreateTerminalTable();
-            if (File.Exists(TerminalFile))
-                dt.ReadXml(TerminalFile);
+            String strTerminalFile = TerminalFile;
+            if (File.Exists(strTerminalFile))
+                dt.ReadXml(strTerminalFile);
 
             lock (this)
                 _dtTerminals = dt;

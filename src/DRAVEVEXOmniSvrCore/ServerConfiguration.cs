@@ -60,8 +60,7 @@ namespace DRAVEVEXOmniSvrCore
 
         public ServerConfiguration()
         {
-            String strFolder = ConvertURLPathToPhysicalPath(GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ConfigPath"]));
-            _ConfigurationFile = Path.Combine(strFolder, ConfigurationFileName);
+            _ConfigurationFile = Path.Combine(ConfigFolder, ConfigurationFileName);
 
             try
             {
@@ -172,6 +171,12 @@ namespace DRAVEVEXOmniSvrCore
         public String ConvertURLPathToPhysicalPath(String strPath)
         {
             return MapURLPath(strPath);
+        }
+
+        /// <summary>The physical folder that the ConfigPath setting names.</summary>
+        internal static String ConfigFolder
+        {
+            get { return MapURLPath(GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ConfigPath"])); }
         }
 
         /// <summary>
