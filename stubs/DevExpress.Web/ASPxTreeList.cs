@@ -230,12 +230,15 @@ namespace DevExpress.Web.ASPxTreeList
             }
         }
 
-        /// <summary>Builds the table after the events, raising the initialize and prepared events.</summary>
+        /// <summary>
+        /// Builds the table after the events, raising the initialize and prepared events. The table
+        /// keeps no view state, so no row takes the last request's link or font by its position.
+        /// </summary>
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
             Controls.Clear();
-            Table table = new Table();
+            Table table = new Table { EnableViewState = false };
             TableRow header = new TableRow { CssClass = "dxh" };
             header.Cells.Add(new TableHeaderCell());
             foreach (TreeListColumn column in Columns)

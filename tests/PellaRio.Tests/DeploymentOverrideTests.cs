@@ -70,6 +70,9 @@ namespace PellaRio.Tests
         {
             string ini;
             SiteClient client = ChooseProgram(out ini, "Orphan=kept\n[Program]\nDownloadMode=1\n");
+            client.PostBack(Tree, "Toggle|GPSTracking");
+            Assert.DoesNotMatch(">(Program|GPSTracking)</td><td></td><td><a", client.Html);
+            Assert.DoesNotMatch("bold;\">\\w", client.Html);
             Assert.DoesNotContain("Edit|Program'", client.Html);
             Assert.Contains("Edit|Program_DownloadMode'", client.Html);
 
