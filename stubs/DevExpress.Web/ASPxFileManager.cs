@@ -95,6 +95,8 @@ namespace DevExpress.Web
         public void RaisePostBackEvent(string eventArgument)
         {
             string name = Path.GetFileName(eventArgument.Substring(eventArgument.IndexOf(':') + 1));
+            if (!IsFileName(name))
+                return;
             if (eventArgument == "up")
             {
                 string folder = Folder.TrimEnd('/');
@@ -115,16 +117,22 @@ namespace DevExpress.Web
             }
         }
 
+        /// <summary>"." and ".." would leave the folder shown, and so the root folder: they are no names here.</summary>
+        static bool IsFileName(string name)
+        {
+            return name.Length > 0 && name != "." && name != "..";
+        }
+
         /// <summary>
         /// Raises FileUploading, then saves the file unless the handler cancelled it. A file of the
         /// same name that is still there is not overwritten: the upload ends with an error text.
         /// </summary>
         void Upload(HttpPostedFile posted)
         {
-            if (posted == null || posted.FileName.Length == 0)
+            string fileName = Path.GetFileName(posted == null ? "" : posted.FileName);
+            if (!IsFileName(fileName))
                 return;
 
-            string fileName = Path.GetFileName(posted.FileName);
             FileManagerFileUploadEventArgs e = new FileManagerFileUploadEventArgs(new FileManagerFile(VirtualPathOf(fileName)), fileName);
             FileUploading?.Invoke(this, e);
             string path = Page.MapPath(e.File.FullName);

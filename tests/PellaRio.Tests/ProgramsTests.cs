@@ -47,5 +47,14 @@ namespace PellaRio.Tests
             Assert.Contains(">upload.itbx</a>", client.Html);
             Assert.DoesNotContain("could not be overwritten", client.Html);
         }
+
+        [Fact]
+        public void FileManagerStaysInsideItsRootFolder()
+        {
+            SiteClient client = SiteClient.AtAdmin();
+            client.PostBack(SiteClient.Main + "fileManager", "folder:..");
+            Assert.Contains(">~/App_Data/Programs/</div>", client.Html);
+            Assert.DoesNotContain(">Config</a>]", client.Html);
+        }
     }
 }
