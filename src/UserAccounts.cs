@@ -52,16 +52,10 @@ namespace PellaRio
                 _dtUsers.Rows.Clear();
                 if (true == File.Exists(_DatabaseFile))
                 {
-                    try
-                    {
-                        _dtUsers.ReadXml(_DatabaseFile);
-                    }
-                    catch
-                    {
-                    }
+                    // A file that cannot be read is an error for the caller, not a fresh install
+                    _dtUsers.ReadXml(_DatabaseFile);
                 }
-
-                if (0 == _dtUsers.Rows.Count)
+                else
                 {
                     // There is no user file, create admin with password admin
                     String username = "admin";
@@ -78,6 +72,7 @@ namespace PellaRio
             catch (Exception ex)
             {
                 ErrorLogging.ErrorReport("", ex);
+                throw;
             }
         }
 
