@@ -109,12 +109,10 @@ namespace PellaRio.Admin
                                         // dropped and never written back.
                                         if (intSplitPos >= 0)
                                         {
-                                            // The key and value are not trimmed around '=', so
-                                            // "Key = v" stores the key "Key " with a trailing
-                                            // space, which the fixed names used for writing will
-                                            // not match.
-                                            string strKey = strLine.Substring(0, intSplitPos);
-                                            string strValue = strLine.Substring(intSplitPos + 1);
+                                            // The key and value are trimmed around '=', so
+                                            // "Key = v" matches the fixed names used for writing.
+                                            string strKey = strLine.Substring(0, intSplitPos).Trim();
+                                            string strValue = strLine.Substring(intSplitPos + 1).Trim();
 
                                             // Add the item to our list
                                             _Sections.AddItem(strSectionName, strKey, strValue);
@@ -161,19 +159,19 @@ namespace PellaRio.Admin
                                 {
                                     objSection.AddItem(ValFileFileTypeString, "");
                                 }
-                                else if (!secKeys.Contains(ValFileDataSourceString))
+                                if (!secKeys.Contains(ValFileDataSourceString))
                                 {
                                     objSection.AddItem(ValFileDataSourceString, "");
                                 }
-                                else if (!secKeys.Contains(ValFileFilePathString))
+                                if (!secKeys.Contains(ValFileFilePathString))
                                 {
                                     objSection.AddItem(ValFileFilePathString, "");
                                 }
-                                else if (!secKeys.Contains(ValFileAssemblyFileString))
+                                if (!secKeys.Contains(ValFileAssemblyFileString))
                                 {
                                     objSection.AddItem(ValFileAssemblyFileString, "");
                                 }
-                                else if (!secKeys.Contains(ValFileAssemblyMethodString))
+                                if (!secKeys.Contains(ValFileAssemblyMethodString))
                                 {
                                     objSection.AddItem(ValFileAssemblyMethodString, "");
                                 }
@@ -208,9 +206,9 @@ namespace PellaRio.Admin
 
                 string strINIFilePath = Path.ChangeExtension(strITBXPath, "ini");
 
-                // Opening the StreamWriter truncates the existing file at once, so an exception
-                // part way through leaves it incomplete; the error is only logged.
-                using (StreamWriter swrFile = new StreamWriter(strINIFilePath))
+                // The text is built in memory and written at the end, so an exception part way
+                // through leaves the existing file as it was; the error is only logged.
+                using (StringWriter swrFile = new StringWriter())
                 {
                     SectionItems objItems = _Sections.GetSection(ProgramSection);
                     swrFile.WriteLine("[Program]");
@@ -317,7 +315,8 @@ namespace PellaRio.Admin
                                 if (strKey == ValFileDataSourceString)   // decrypt then encrypt the connection string
                                 {
                                     strValue = ValidationFiles.DecryptDecodeConnectionString(objITXCore, strValue);
-                                    strValue = ValidationFiles.EncryptConnectionString(objITXCore, strValue);
+                                    // An empty value is not encrypted, so it is left out below
+                                    strValue = String.IsNullOrWhiteSpace(strValue) ? strValue : ValidationFiles.EncryptConnectionString(objITXCore, strValue);
                                 }
                                 if (!String.IsNullOrWhiteSpace(strValue))
                                 {
@@ -327,6 +326,8 @@ namespace PellaRio.Admin
                             swrFile.WriteLine();
                         }
                     }
+
+                    File.WriteAllText(strINIFilePath, swrFile.ToString());
                 }
             }
             catch (System.Exception oException)

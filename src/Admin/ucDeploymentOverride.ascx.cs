@@ -66,9 +66,9 @@ namespace PellaRio.Admin
                 List<string> lstPrograms = objServerConfiguration.GetProgramFileList();
                 foreach (string strItem in lstPrograms)
                 {
-                    // If the substring below throws, the entry shows the lookup folder path as its
-                    // text while its value is still the full program path.
-                    string strFriendlyItem = strITBLookupPath;
+                    // If the substring below throws, the entry shows the full program path as its
+                    // text, which is also its value.
+                    string strFriendlyItem = strItem;
                     try
                     {
                         // Convert the friendly name - can fail with an exception if item not found

@@ -18,7 +18,7 @@ namespace PellaRio.Tests
             File.WriteAllText(Path.Combine(folder, "route.itbx"),
                 "<Program ID=\"route-1\"><ValidationFiles><ValidationFile FileName=\"/data/Customers.csv\" /><ValidationFile FileName=\"/data/Items.xml\" /></ValidationFiles></Program>");
             ini = Path.Combine(folder, "route.ini");
-            File.WriteAllText(ini, iniText ?? "[Program]\nDownloadMode=1\n[GPSTracking]\nMapLongitude=Lon\n[Customers.csv]\nFileType=CSV\nDataSource=Server=db;User=u\n");
+            File.WriteAllText(ini, iniText ?? "[Program]\nDownloadMode=1\n[GPSTracking]\nMapLongitude=Lon\n[Customers.csv]\nFileType=CSV\nDataSource=Server=db;User=u\n[Items.xml]\nFileType=XML\n");
 
             SiteClient client = SiteClient.AtAdmin();
             client.PostBack(SiteClient.Main + "cbUploadedPrograms", "");
@@ -57,6 +57,7 @@ namespace PellaRio.Tests
             Assert.DoesNotContain("Data Source=master", file);
             Assert.Contains("<td>Download</td><td>Data Source=master</td>", client.Html);
             Assert.DoesNotContain("DownloadTable=", file);
+            Assert.Contains("[Items.xml]\nFileType=XML\n\n", file);
 
             client.PostBack(Tree, "Toggle|GPSTracking");
             Edit(client, "GPSTracking_MapLatitude", "Lat");
