@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 namespace PellaRio.Tests
@@ -22,34 +20,6 @@ namespace PellaRio.Tests
 
             Assert.Contains("Unknown Username or Password. Please try again!", client.Html);
             Assert.EndsWith("/Login.aspx", client.Url.AbsolutePath);
-        }
-
-        [Fact]
-        public void DamagedOrEmptyUsersFileGivesNoBuiltInAdminAndIsNotOverwritten()
-        {
-            string file = SiteClient.DataPath("Config", "Users.xml");
-            string saved = File.Exists(file) ? File.ReadAllText(file) : null;
-            SiteClient admin = SiteClient.AtAdmin();
-            string damaged = "<?xml version=\"1.0\" standalone=\"yes\"?>\n<DocumentElement>\n  <Users>\n    <Username>ops";
-            File.WriteAllText(file, damaged);
-            try
-            {
-                Assert.Contains("Unknown Username or Password. Please try again!", SiteClient.SignedIn().Html);
-
-                admin.PostBack(SiteClient.Main + "gvUsers", "New");
-                admin.PostBack(SiteClient.Main + "gvUsers", "Update", new Dictionary<string, string> { { SiteClient.Main + "gvUsers$editor0", "dave" }, { SiteClient.Main + "gvUsers$editForm$tbEdit_Password", "pw" } });
-                Assert.Equal(damaged, File.ReadAllText(file));
-
-                File.WriteAllText(file, "<?xml version=\"1.0\" standalone=\"yes\"?>\n<DocumentElement />");
-                Assert.Contains("Unknown Username or Password. Please try again!", SiteClient.SignedIn().Html);
-            }
-            finally
-            {
-                if (saved == null)
-                    File.Delete(file);
-                else
-                    File.WriteAllText(file, saved);
-            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace PellaRio.Tests
@@ -7,9 +8,9 @@ namespace PellaRio.Tests
     {
         const string Grid = SiteClient.Main + "gvUsers";
 
-        static SiteClient SubmitNewUser(string userName, string password)
+        static SiteClient SubmitNewUser(string userName, string password, SiteClient client = null)
         {
-            SiteClient client = SiteClient.AtAdmin();
+            client = client ?? SiteClient.AtAdmin();
             client.PostBack(Grid, "New");
             client.PostBack(Grid, "Update", new Dictionary<string, string> { { Grid + "$editor0", userName }, { Grid + "$editForm$tbEdit_Password", password } });
             return client;
@@ -46,6 +47,33 @@ namespace PellaRio.Tests
             Assert.Contains("<div class=\"dxgv-error\">" + error + "</div>", client.Html);
             Assert.DoesNotContain("<td>carol</td>", client.Html);
             Assert.DoesNotContain("Logout", SiteClient.SignedIn("carol", "").Html);
+        }
+
+        [Fact]
+        public void DamagedOrEmptyUsersFileGivesNoBuiltInAdminAndIsNotOverwritten()
+        {
+            string file = SiteClient.DataPath("Config", "Users.xml");
+            string saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            SiteClient admin = SiteClient.AtAdmin();
+            string damaged = "<?xml version=\"1.0\" standalone=\"yes\"?>\n<DocumentElement>\n  <Users>\n    <Username>ops";
+            File.WriteAllText(file, damaged);
+            try
+            {
+                Assert.Contains("Unknown Username or Password. Please try again!", SiteClient.SignedIn().Html);
+
+                SubmitNewUser("dave", "pw", admin);
+                Assert.Equal(damaged, File.ReadAllText(file));
+
+                File.WriteAllText(file, "<?xml version=\"1.0\" standalone=\"yes\"?>\n<DocumentElement />");
+                Assert.Contains("Unknown Username or Password. Please try again!", SiteClient.SignedIn().Html);
+            }
+            finally
+            {
+                if (saved == null)
+                    File.Delete(file);
+                else
+                    File.WriteAllText(file, saved);
+            }
         }
 
         [Fact]
