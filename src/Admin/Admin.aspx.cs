@@ -135,12 +135,12 @@ namespace PellaRio.Admin
 
                 // The default URLs are built from the current request, which points into /admin/,
                 // so that segment is removed in any letter case to show the site-level address.
-                string dummy = WebAppHelpers.CreateDefaultEndpointURL(this.Request);
-                dummy = GlobalHelpers.ReplaceStringCaseInsensitive(dummy, "/admin/", "/");
-                this.lblDefaultEndpoint.Text = dummy;
-                dummy = WebAppHelpers.CreateDefaultClientDownloadURL(this.Request);
-                dummy = GlobalHelpers.ReplaceStringCaseInsensitive(dummy, "/admin/", "/");
-                this.lblClientDownloadURL.Text = dummy;
+                string defaultURL = WebAppHelpers.CreateDefaultEndpointURL(this.Request);
+                defaultURL = GlobalHelpers.ReplaceStringCaseInsensitive(defaultURL, "/admin/", "/");
+                this.lblDefaultEndpoint.Text = defaultURL;
+                defaultURL = WebAppHelpers.CreateDefaultClientDownloadURL(this.Request);
+                defaultURL = GlobalHelpers.ReplaceStringCaseInsensitive(defaultURL, "/admin/", "/");
+                this.lblClientDownloadURL.Text = defaultURL;
 
                 this.cbTheme.Value = svrConfig.WebsiteTheme;
                 this.tbEndpointURL.Text = svrConfig.WebsiteEndpoint;
@@ -219,8 +219,8 @@ namespace PellaRio.Admin
                 dt.Columns.Add("FullPath", typeof(string));
                 dt.Columns.Add("Program", typeof(string));
 
-                string tempPath = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
-                string serverPath = Server.MapPath(tempPath);
+                string itbPath = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
+                string serverPath = Server.MapPath(itbPath);
 
                 ServerConfiguration svrConfig = new ServerConfiguration();
                 foreach (string fileName in svrConfig.GetProgramFileList())
@@ -228,17 +228,17 @@ namespace PellaRio.Admin
                     // Substring skips the folder plus one separator character. For a file outside
                     // that folder, or a path shorter than it, the exception is swallowed and the
                     // row shows the folder path itself.
-                    string tempName = serverPath;
+                    string programName = serverPath;
                     try
                     {
-                        tempName = fileName.Substring(serverPath.Length + 1);
+                        programName = fileName.Substring(serverPath.Length + 1);
                     }
                     catch { }
 
                     DataRow newRow = dt.NewRow();
 
                     newRow["FullPath"] = fileName;
-                    newRow["Program"] = tempName;
+                    newRow["Program"] = programName;
 
                     dt.Rows.Add(newRow);
                 }
@@ -259,9 +259,9 @@ namespace PellaRio.Admin
         {
             try
             {
-                string tempFile = GlobalHelpers.SafeString(e.Keys["FullPath"]);
+                string programPath = GlobalHelpers.SafeString(e.Keys["FullPath"]);
                 ServerConfiguration svrConfig = new ServerConfiguration();
-                svrConfig.RemoveProgramFromList(tempFile);
+                svrConfig.RemoveProgramFromList(programPath);
                 svrConfig.SaveConfiguration();
 
                 e.Cancel = true;
@@ -285,18 +285,18 @@ namespace PellaRio.Admin
             {
                 cbUploadedPrograms.Items.Clear();
 
-                string tempPath = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
-                string serverPath = Server.MapPath(tempPath);
+                string itbPath = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
+                string serverPath = Server.MapPath(itbPath);
                 ServerConfiguration svrConfig = new ServerConfiguration();
 
-                foreach (string dummy in Directory.GetFiles(serverPath, "*.itb?", SearchOption.AllDirectories))
+                foreach (string programPath in Directory.GetFiles(serverPath, "*.itb?", SearchOption.AllDirectories))
                 {
-                    if ((string.Compare(Path.GetExtension(dummy), ".itbx") == 0) || (string.Compare(Path.GetExtension(dummy), ".itbz") == 0))
+                    if ((string.Compare(Path.GetExtension(programPath), ".itbx") == 0) || (string.Compare(Path.GetExtension(programPath), ".itbz") == 0))
                     {
-                        if (!svrConfig.IsProgramInList(dummy))
+                        if (!svrConfig.IsProgramInList(programPath))
                         {
-                            string tempName = dummy.Substring(serverPath.Length + 1);
-                            cbUploadedPrograms.Items.Add(new DevExpress.Web.ListEditItem(tempName, dummy));
+                            string programName = programPath.Substring(serverPath.Length + 1);
+                            cbUploadedPrograms.Items.Add(new DevExpress.Web.ListEditItem(programName, programPath));
                         }
                     }
                 }
@@ -347,9 +347,9 @@ namespace PellaRio.Admin
         {
             try
             {
-                string tempUserName = GlobalHelpers.SafeString(e.Keys["Username"]);
+                string userName = GlobalHelpers.SafeString(e.Keys["Username"]);
                 UserAccounts ua = new UserAccounts();
-                ua.RemoveUser(tempUserName);
+                ua.RemoveUser(userName);
 
                 e.Cancel = true;
 
@@ -368,13 +368,13 @@ namespace PellaRio.Admin
         /// </summary>
         protected void gvUsers_RowInserting(object sender, DevExpress.Web.Data.ASPxDataInsertingEventArgs e)
         {
-            DevExpress.Web.ASPxTextBox tempPasswordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
-            if (tempPasswordBox != null)
+            DevExpress.Web.ASPxTextBox passwordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
+            if (passwordBox != null)
             {
-                if (tempPasswordBox.Text.Trim().Length > 0)
+                if (passwordBox.Text.Trim().Length > 0)
                 {
                     UserAccounts ua = new UserAccounts();
-                    ua.CreateUser(e.NewValues["Username"].ToString(), tempPasswordBox.Text);
+                    ua.CreateUser(e.NewValues["Username"].ToString(), passwordBox.Text);
                 }
             }
 
@@ -391,13 +391,13 @@ namespace PellaRio.Admin
         {
             string orgName = GlobalHelpers.SafeString(e.Keys[0]);
 
-            DevExpress.Web.ASPxTextBox tempPasswordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
-            if (tempPasswordBox != null)
+            DevExpress.Web.ASPxTextBox passwordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
+            if (passwordBox != null)
             {
-                if (tempPasswordBox.Text.Trim().Length > 0)
+                if (passwordBox.Text.Trim().Length > 0)
                 {
                     UserAccounts ua = new UserAccounts();
-                    ua.ChangeUser(orgName, tempPasswordBox.Text);
+                    ua.ChangeUser(orgName, passwordBox.Text);
                 }
             }
 
@@ -434,10 +434,10 @@ namespace PellaRio.Admin
 
             if (e.RowError == "")
             {
-                DevExpress.Web.ASPxTextBox tempPasswordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
-                if (tempPasswordBox != null)
+                DevExpress.Web.ASPxTextBox passwordBox = this.gvUsers.FindEditFormTemplateControl("tbEdit_Password") as DevExpress.Web.ASPxTextBox;
+                if (passwordBox != null)
                 {
-                    if (tempPasswordBox.Text.Trim().Length == 0)
+                    if (passwordBox.Text.Trim().Length == 0)
                     {
                         e.RowError = "You must enter a password!";
                         return;
@@ -485,9 +485,9 @@ namespace PellaRio.Admin
         {
             try
             {
-                string tempDeviceID = GlobalHelpers.SafeString(e.Keys["DeviceID"]);
+                string deviceID = GlobalHelpers.SafeString(e.Keys["DeviceID"]);
 
-                ServerCheckRegistration.Instance.RemoveDeviceID(tempDeviceID);
+                ServerCheckRegistration.Instance.RemoveDeviceID(deviceID);
                 e.Cancel = true;
 
                 this.gvDevices.DataBind();
