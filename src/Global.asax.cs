@@ -33,13 +33,13 @@ namespace PellaRio
 			try
 			{
 				// Create an ITB path if it does not exist.
-				String strXMLLocation = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
-				String strConfigurationPath = sc.ConvertURLPathToPhysicalPath(strXMLLocation);
-				if (false == Directory.Exists(strConfigurationPath))
+				String strITBPath = GlobalHelpers.SafeString(ConfigurationManager.AppSettings["ITBPath"]);
+				String strITBFolder = sc.ConvertURLPathToPhysicalPath(strITBPath);
+				if (false == Directory.Exists(strITBFolder))
 				{
 					try
 					{
-						Directory.CreateDirectory(strConfigurationPath);
+						Directory.CreateDirectory(strITBFolder);
 					}
 					catch { }
 				}
