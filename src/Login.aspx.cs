@@ -34,10 +34,9 @@ namespace PellaRio
 					lblError.Text = "Unknown Username or Password. Please try again!";
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				lblError.Text = "Unable to login.  Please try again!";
-				String strErr = ex.Message;
 			}
 		}
 	}
