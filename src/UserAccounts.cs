@@ -228,33 +228,33 @@ namespace PellaRio
 
         #region ******************** Hash ********************
 
-        public static String CreatePasswordHash(String sPwd, String sEmpID)
+        public static String CreatePasswordHash(String sPwd, String sUsername)
         {
-            byte[] sbDecodedEmpID;
+            byte[] sbSeedHash;
             int i;
             int iArrSize;
-            string svrHash;
+            string sByteHex;
             string sHash;
 
             string sSeed;
 
-            svrHash = "";  // Hex text of a single hash byte
+            sByteHex = "";  // Hex text of a single hash byte
             sHash = "";  // Resulting hash text
-            sSeed = sPwd + "Pick*569" + sEmpID.ToUpper();  // Populate hash seed
+            sSeed = sPwd + "Pick*569" + sUsername.ToUpper();  // Populate hash seed
 
             SHA256Managed sha256 = new SHA256Managed();
 
             byte[] sbSeed = System.Text.Encoding.ASCII.GetBytes(sSeed); // Create binary (ASCII) version of seed
 
-            sbDecodedEmpID = sha256.ComputeHash(sbSeed);  // hash is built off a SHA256 hash of seed
+            sbSeedHash = sha256.ComputeHash(sbSeed);  // hash is built off a SHA256 hash of seed
 
-            iArrSize = sbDecodedEmpID.Length;
+            iArrSize = sbSeedHash.Length;
 
             for (i = 0; i < iArrSize; i++)
             {
-                svrHash = Conv2Hex(sbDecodedEmpID[i]);
+                sByteHex = Conv2Hex(sbSeedHash[i]);
 
-                sHash += svrHash;
+                sHash += sByteHex;
             }
 
             if (sHash.Length > 50)
@@ -265,10 +265,9 @@ namespace PellaRio
 
         static string Conv2Hex(byte bSrc)
         {
-            byte Source = bSrc;
             string tmpHex;
-            int MSNibble = Source >> 4;
-            int LSNibble = Source & 0xF;
+            int MSNibble = bSrc >> 4;
+            int LSNibble = bSrc & 0xF;
 
             if (MSNibble < 10)
                 tmpHex = MSNibble.ToString();
