@@ -778,7 +778,7 @@ namespace PellaRio.Admin
             /// </summary>
             public string[] GetValidationFileSectionList()
             {
-                List<string> lstIDsFound = new List<string>();
+                List<string> lstSections = new List<string>();
 
                 try
                 {
@@ -786,7 +786,7 @@ namespace PellaRio.Admin
                     {
                         if ((pair.Key != ProgramSection) && (pair.Key != GPSTrackingSection))
                         {
-                            lstIDsFound.Add(pair.Key);
+                            lstSections.Add(pair.Key);
                         }
                     }
                 }
@@ -795,7 +795,7 @@ namespace PellaRio.Admin
                     ErrorLogging.ErrorReport("", oException);
                 }
 
-                return lstIDsFound.ToArray();
+                return lstSections.ToArray();
             }
             #endregion
         }
@@ -872,13 +872,13 @@ namespace PellaRio.Admin
 
             public string[] GetSectionKeys()
             {
-                List<string> lstIDsFound = new List<string>();
+                List<string> lstKeys = new List<string>();
 
                 try
                 {
                     foreach (KeyValuePair<string, string> pair in _Items)
                     {
-                        lstIDsFound.Add(pair.Key);
+                        lstKeys.Add(pair.Key);
                     }
                 }
                 catch (Exception oException)
@@ -886,7 +886,7 @@ namespace PellaRio.Admin
                     ErrorLogging.ErrorReport("", oException);
                 }
 
-                return lstIDsFound.ToArray();
+                return lstKeys.ToArray();
             }
             #endregion
         }
